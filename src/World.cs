@@ -110,7 +110,7 @@ namespace Whistlers
         {
             for(int i = 0; i < heights.Length; i++)
             {
-                sb.Draw(Game1.instance.snowTexture, new Rectangle(i * PIXEL_SIZE, (int)heights[i] * PIXEL_SIZE - 2000, PIXEL_SIZE, 2000), Microsoft.Xna.Framework.Graphics.Color.White);
+                sb.Draw(Game1.instance.snowTexture, new Rectangle(i * PIXEL_SIZE, (int)heights[i] * PIXEL_SIZE - 2000, PIXEL_SIZE, 2000), Color.White);
             }
         }
     }

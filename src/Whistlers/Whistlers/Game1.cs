@@ -145,37 +145,30 @@ namespace Whistlers {
             int width, height;
             float t;
 
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
-            GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Point;
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, SamplerState.PointClamp, null, null);
             spriteBatch.Draw(skyTexture, new Rectangle(0, 0, SCREEN_WIDTH, SCREEN_HEIGHT), Color.White);
             spriteBatch.End();
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Matrix.CreateTranslation(-cameraPos.X / (4 * Climber.PIXEL_SIZE), cameraPos.Y / (4 * Climber.PIXEL_SIZE), 0));
-            GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Point;
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, RasterizerState.CullNone, null, Matrix.CreateTranslation(-cameraPos.X / (4 * Climber.PIXEL_SIZE), cameraPos.Y / (4 * Climber.PIXEL_SIZE), 0));
             for (int i = 0; i < 5; i++) {
                 spriteBatch.Draw(cloudsTexture, new Rectangle(cloudsTexture.Width * 2 * i, -90, cloudsTexture.Width * 2, layer2Texture.Height * 2), new Color(255, 255, 255, 128));
             }
             spriteBatch.End();
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Matrix.CreateTranslation(-cameraPos.X / (2 * Climber.PIXEL_SIZE), cameraPos.Y / (2 * Climber.PIXEL_SIZE), 0));
-            GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Point;
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, RasterizerState.CullNone, null, Matrix.CreateTranslation(-cameraPos.X / (2 * Climber.PIXEL_SIZE), cameraPos.Y / (2 * Climber.PIXEL_SIZE), 0));
             for (int i = 0; i < 5; i++) {
             spriteBatch.Draw(layer2Texture, new Rectangle(layer2Texture.Width * 2 * i, -90, layer2Texture.Width * 2, layer2Texture.Height * 2), Color.White);
             }
             spriteBatch.End();
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, Matrix.CreateTranslation(-cameraPos.X / (Climber.PIXEL_SIZE), cameraPos.Y / (Climber.PIXEL_SIZE), 0));
-            GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Point;
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, RasterizerState.CullNone, null, Matrix.CreateTranslation(-cameraPos.X / (Climber.PIXEL_SIZE), cameraPos.Y / (Climber.PIXEL_SIZE), 0));
             for (int i = 0; i < 5; i++) {
                 spriteBatch.Draw(layer1Texture, new Rectangle(layer1Texture.Width * 2 * i, -Climber.PIXEL_SIZE * 25, layer1Texture.Width * 2, layer2Texture.Height * 2), Color.White);
             }
             spriteBatch.End();
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, 
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, RasterizerState.CullNone, null, 
                 Matrix.CreateTranslation((int)-cameraPos.X / 4 * 4, -cameraPos.Y, 0) * Matrix.CreateScale(1, -1, 1) * Matrix.CreateTranslation(SCREEN_WIDTH / 2, SCREEN_HEIGHT / 2, 0));
-            GraphicsDevice.RenderState.CullMode = CullMode.None;
-            GraphicsDevice.SamplerStates[0].MagFilter = TextureFilter.Point;
-            GraphicsDevice.SamplerStates[0].MinFilter = TextureFilter.Point;
             world.Draw(spriteBatch);
 
             t = (float)gameTime.ElapsedGameTime.TotalSeconds;
