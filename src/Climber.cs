@@ -48,7 +48,7 @@ namespace Whistlers {
         const float GRAVITY = 400;
 
         const float START_SPEED = 30;
-        const float ACCEL = 30 / 0.25f;
+        const float ACCEL = START_SPEED / 0.25f;
 
         const float TRIP_INCLINE = 2;
         const float MIN_TRIP_SPEED = 60;

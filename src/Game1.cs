@@ -133,7 +133,7 @@ namespace Whistlers {
 
 
             if (!gameOver) {
-                windSoundInstance.Volume = 0.1f + Math.Max(0, Math.Min(0.9f, 16 * Game1.instance.world.GetWind(Game1.instance.climber.pos.X, Game1.instance.climber.pos.Y + 21)));
+                windSoundInstance.Volume = 0.1f + Math.Max(0, Math.Min(0.9f, 16 * Game1.instance.world.GetWind(Game1.instance.climber.pos.X, Game1.instance.climber.pos.Y + Climber.SPRITE_HEIGHT)));
             } else {
                 windSoundInstance.Volume = 0;
             }
@@ -168,7 +168,7 @@ namespace Whistlers {
             spriteBatch.End();
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, RasterizerState.CullNone, null, 
-                Matrix.CreateTranslation((int)-cameraPos.X / 4 * 4, -cameraPos.Y, 0) * Matrix.CreateScale(1, -1, 1) * Matrix.CreateTranslation(SCREEN_WIDTH / 2, SCREEN_HEIGHT / 2, 0));
+                Matrix.CreateTranslation((int)-cameraPos.X / Climber.PIXEL_SIZE * Climber.PIXEL_SIZE, -cameraPos.Y, 0) * Matrix.CreateScale(1, -1, 1) * Matrix.CreateTranslation(SCREEN_WIDTH / 2, SCREEN_HEIGHT / 2, 0));
             world.Draw(spriteBatch);
 
             t = (float)gameTime.ElapsedGameTime.TotalSeconds;

@@ -40,7 +40,7 @@ namespace Whistlers
             float height = 0f;
             for(int i = 0; i < WORLD_SIZE; i++)
             {
-                if(i < (WORLD_SIZE - 20 - PLATEAU_WIDTH - 130))
+                if(i < (WORLD_SIZE - RIDGE_WIDTH - PLATEAU_WIDTH - 130))
                 {
                     //Calculate the additional height
                     float t = i * 1f / WORLD_SIZE; //position in world % 0-1
