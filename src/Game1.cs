@@ -133,7 +133,7 @@ namespace Whistlers {
 
 
             if (!gameOver) {
-                windSoundInstance.Volume = 0.1f + Math.Max(0, Math.Min(0.9f, 16 * Game1.instance.world.GetWind(Game1.instance.climber.pos.X, Game1.instance.climber.pos.Y + Climber.SPRITE_HEIGHT)));
+                windSoundInstance.Volume = 0.1f + Math.Max(0, Math.Min(0.9f, 16 * world.GetWind(climber.pos.X, climber.pos.Y + Climber.SPRITE_HEIGHT)));
             } else {
                 windSoundInstance.Volume = 0;
             }
